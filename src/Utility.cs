@@ -34,7 +34,7 @@ namespace CallerIDObjects
         public static string GetDirectory()
         {
             string pah = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData);
-            pah += "\\CallerID";
+            pah = Path.Combine(pah, "CallerID");
 
             if (!Directory.Exists(pah))
                 Directory.CreateDirectory(pah);

@@ -40,6 +40,7 @@ namespace CallerIDObjects.Tests
             string path = Utility.GetDirectory();
             Assert.True(Directory.Exists(path));
             Assert.EndsWith("CallerID", path);
+            Assert.Equal(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "CallerID"), path);
         }
     }
 }
