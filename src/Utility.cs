@@ -33,13 +33,13 @@ namespace CallerIDObjects
 
         public static string GetDirectory()
         {
-            string pah = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData);
-            pah = Path.Combine(pah, "CallerID");
+            string path = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData);
+            path = Path.Combine(path, "CallerID");
 
-            if (!Directory.Exists(pah))
-                Directory.CreateDirectory(pah);
+            if (!Directory.Exists(path))
+                Directory.CreateDirectory(path);
 
-            return pah;
+            return path;
         }
 
         // 逆直列化で読み込める型を信頼できるアセンブリのものに限定する
